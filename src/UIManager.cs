@@ -37,7 +37,7 @@ public class UIManager : MonoBehaviour
     }
 
     public void changeStateToInGameElements() {
-       
+        ingamePanel.SetActive(true);
     }
 
     public void setScore(int score)

@@ -52,7 +52,7 @@ namespace Gameplay.Perfect
 
         public bool IsMaxPerfect()
         {
-            return false;
+            return IsMaxPerfectMultiplier(_perfectMultiplierIndex);
         }
     }
 }
