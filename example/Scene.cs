@@ -14,7 +14,6 @@ public class Scene
     public const float Gravity = 20;
 
     public Camera camera;
-    public Follow follow;
     public GameObject player, scripts;
     public Rigidbody2D body;
     public PlayerController controller;
@@ -46,7 +45,7 @@ public class Scene
         view.transform.position = new Vector3(0, 8, -10);
         camera = view.AddComponent<Camera>();
         camera.orthographicSize = 10;
-        follow = view.AddComponent<Follow>();
+        var follow = view.AddComponent<Follow>();
 
         player = new GameObject();
         player.transform.position = new Vector3(0, 1);
