@@ -37,7 +37,6 @@ public class Scene
     Scene(string appIdentifier)
     {
         Application.identifier = AppIdentifier;
-        Application.targetFrameRate = 60;
         Screen.width = 1920;
         Screen.height = 1080;
 

@@ -52,6 +52,7 @@ namespace Gameplay.Player
         }
         private void Start()
         {
+            Application.targetFrameRate = 60;
             target = Application.targetFrameRate;
         }
         public void ResetPosition()
