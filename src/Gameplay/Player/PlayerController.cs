@@ -36,9 +36,9 @@ namespace Gameplay.Player
         [NonSerialized]
         public bool didScore;
 
-        private int target;
+        private int targetFrameRate;
 
-        DateTime dt;
+        DateTime leftGroundAt;
 
         private void Awake()
         {
@@ -53,7 +53,7 @@ namespace Gameplay.Player
         private void Start()
         {
             Application.targetFrameRate = 60;
-            target = Application.targetFrameRate;
+            targetFrameRate = Application.targetFrameRate;
         }
         public void ResetPosition()
         {
@@ -108,17 +108,17 @@ namespace Gameplay.Player
 
             trail.enabled = true;
 
-            var temp = Mathf.Max(1, (Time.deltaTime / (1f / target)));
+            var forceScale = Mathf.Max(1, (Time.deltaTime / (1f / targetFrameRate)));
 
 
 
             if (_isOnTheGround)
             {
-                _body.AddForce(new Vector2(_thrustPower * temp, 0));
+                _body.AddForce(new Vector2(_thrustPower * forceScale, 0));
             }
             else
             {
-                _body.AddForce(new Vector2(0, -_attractPower * temp));
+                _body.AddForce(new Vector2(0, -_attractPower * forceScale));
             }
 
         }
@@ -140,7 +140,7 @@ namespace Gameplay.Player
                 return;
             }
 
-            if (((DateTime.Now - dt).TotalSeconds >= 0.1f && !_isOnTheGround && landing.IsLethal(_deathMinMagnitude)))
+            if (((DateTime.Now - leftGroundAt).TotalSeconds >= 0.1f && !_isOnTheGround && landing.IsLethal(_deathMinMagnitude)))
             {
                 Debug.Log(" $$$ GameOver");
                 _isAlive = false;
@@ -167,7 +167,7 @@ namespace Gameplay.Player
         private void OnCollisionExit2D(Collision2D other)
         {
             _isOnTheGround = false;
-            dt = DateTime.Now;
+            leftGroundAt = DateTime.Now;
         }
         IEnumerator startLethalHitActivator()
         {
