@@ -50,13 +50,13 @@ namespace Gameplay
 
             if (_target.position.y > _minYForDezoom)
             {
-                var newVerticalPosition = _dezoomFactor * (_target.position.y - _minYForDezoom);
-                if (newVerticalPosition > 27)
+                var dezoom = _dezoomFactor * (_target.position.y - _minYForDezoom);
+                if (dezoom > 27)
                 {
-                    newVerticalPosition = 27;
+                    dezoom = 27;
                 }
-                _camera.orthographicSize = _defaultSize + newVerticalPosition;
-                transform.position += new Vector3(newVerticalPosition, newVerticalPosition * _dezoomPositionCompensationFactor);
+                _camera.orthographicSize = _defaultSize + dezoom;
+                transform.position += new Vector3(dezoom, dezoom * _dezoomPositionCompensationFactor);
             }
             else
             {
