@@ -40,9 +40,7 @@ namespace Gameplay.Perfect
 
         private void IncrementPerfectMultiplier()
         {
-            var multiplierIndex = Mathf.Min(_perfectMultiplierIndex + 1, _perfectMultipliers.Length - 1);
-
-            _perfectMultiplierIndex = multiplierIndex;
+            _perfectMultiplierIndex = Mathf.Min(_perfectMultiplierIndex + 1, _perfectMultipliers.Length - 1);
         }
 
         private bool IsMaxPerfectMultiplier(int multiplierIndex)
