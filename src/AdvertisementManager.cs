@@ -47,7 +47,7 @@ public class AdvertisementManager : MonoBehaviour
             {
                 data = JsonUtility.FromJson<AdData>(www.text);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 Debug.Log("hataa " + www.text);
                 yield break;
